@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace TMPro
 {
-    public enum TextAlignmentOptions { Left, Center, Right }
+    public enum TextAlignmentOptions { Left, Center }
 
     public class TMP_FontAsset : Object { }
 

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideAndDontSave }
+    public enum HideFlags { None, HideAndDontSave }
 
     public class Object
     {
@@ -256,7 +256,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
 
     public class Canvas : Behaviour
     {
@@ -286,15 +286,8 @@ namespace UnityEngine
     {
         Color32[] pixels;
 
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain)
-        {
-            this.width = width;
-            this.height = height;
-            pixels = new Color32[width * height];
-        }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) { pixels = new Color32[width * height]; }
 
-        public int width { get; }
-        public int height { get; }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; }
         public void SetPixels32(Color32[] colors) { pixels = (Color32[])colors.Clone(); }
