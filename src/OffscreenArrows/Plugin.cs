@@ -227,18 +227,18 @@ namespace OffscreenArrows
             tex.filterMode = FilterMode.Bilinear;
             float R = h * 0.36f;        // head radius
             float th = h * 0.065f;      // stroke width
-            var tip = new Vector2(w * 0.36f, h * 0.5f);
-            var notch = new Vector2(w * 0.96f, h * 0.5f);
-            var ua = new Vector2(tip.x + R * 0.30f, h * 0.5f + R * 0.92f);
-            var la = new Vector2(tip.x + R * 0.30f, h * 0.5f - R * 0.92f);
+            var centre = new Vector2(w * 0.36f, h * 0.5f);
+            var tip = new Vector2(w * 0.96f, h * 0.5f);
+            var ua = new Vector2(centre.x + R * 0.30f, h * 0.5f + R * 0.92f);
+            var la = new Vector2(centre.x + R * 0.30f, h * 0.5f - R * 0.92f);
             var px = new Color32[w * h];
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++)
                 {
                     var p = new Vector2(x + 0.5f, y + 0.5f);
-                    float dArrow = Mathf.Min(Side(p, notch, ua), Mathf.Min(Side(p, ua, la), Side(p, la, notch)));
-                    float head = R - Vector2.Distance(p, tip);          // >0 inside the head
-                    float sdf = Mathf.Max(dArrow, head);                // union, hard edge
+                    float tail = Mathf.Min(Side(p, tip, ua), Mathf.Min(Side(p, ua, la), Side(p, la, tip)));
+                    float head = R - Vector2.Distance(p, centre);       // >0 inside the head
+                    float sdf = Mathf.Max(tail, head);                  // union, hard edge
                     float alpha = Mathf.Clamp01(sdf + 0.5f);
                     float line = Mathf.Clamp01(sdf - th + 0.5f);        // the dark rim
                     byte v = (byte)(Mathf.Lerp(0.12f, 1f, line) * 255f);
